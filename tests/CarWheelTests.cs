@@ -57,7 +57,9 @@ public class CarWheelTests
 		scene.Frame();
 		CarWheelState wheel = car.WheelFL.getState();
 		Assert.True(wheel.sidewaysVelocity > 4);
-		Assert.True(wheel.sidewaysForce < -0.8f * wheel.loadForce);
+		// the lateral curve at the demand to stop the slide within the step
+		float x = -car.WheelFL.getDebugData().sidewaysStaticForceRatio;
+		Assert.Equal(-car.WheelFL.m_Lateral.Evaluate(x), wheel.sidewaysForce / wheel.loadForce, 0.01f);
 		// the slide ends; the body still rolls back
 		scene.Wait(1);
 		Assert.InRange(car.WheelFL.getState().sidewaysVelocity, -0.05f, 0.05f);
