@@ -51,7 +51,7 @@ public class GUIDataTool : MonoBehaviour
 
 	virtual public void Redraw()
 	{
-		if(!m_Texture || m_Texture.width != GuiWidth || m_Texture.height != GuiHeight) m_Texture = new Texture2D(GuiWidth, GuiHeight);
+		if(!textureFits()) m_Texture = new Texture2D(GuiWidth, GuiHeight);
 		for(int y = 0; y < GuiHeight; y++)
 			for(int x = 0; x < GuiWidth; x++) m_Texture.SetPixel(x, y, new Color(0.1f, 0.1f, 0.1f));
 		if(showDotGrid)
@@ -90,12 +90,13 @@ public class GUIDataTool : MonoBehaviour
 		}
 	}
 
+	bool textureFits() { return m_Texture && m_Texture.width == GuiWidth && m_Texture.height == GuiHeight; }
 	int pixelX(float time) { return Mathf.RoundToInt((time - displayRect.x) / displayRect.width * (GuiWidth - 1)); }
 	int pixelY(float value) { return Mathf.RoundToInt((value - displayRect.y) / displayRect.height * (GuiHeight - 1)); }
 
 	virtual public void OnGUI()
 	{
-		if(!m_Texture || m_Texture.width != GuiWidth || m_Texture.height != GuiHeight) Redraw();
+		if(!textureFits()) Redraw();
 		GUI.color = new Color(1, 1, 1, GuiAlpha);
 		GUI.DrawTexture(new Rect(GuiPosX, GuiPosY, GuiWidth, GuiHeight), m_Texture);
 		GUI.color = Color.white;

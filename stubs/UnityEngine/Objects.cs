@@ -15,10 +15,10 @@ namespace UnityEngine
 
         public static void Destroy( Object o )
         {
+            o.m_destroyed = true;
             GameObject go = o as GameObject;
-            if (go == null) { o.m_destroyed = true; return; }
+            if (go == null) return;
             foreach (Component c in go.m_components) c.m_destroyed = true;
-            go.m_destroyed = true;
             s_objects.Remove( go );
         }
 
@@ -70,10 +70,9 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
-        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+        public Rigidbody rigidbody { get { return gameObject.GetComponent<Rigidbody>(); } }
 
         public Component GetComponent( Type type ) { return gameObject.GetComponent( type ); }
-        public T GetComponent<T>() where T : Component { return gameObject.GetComponent<T>(); }
     }
 
     public class Behaviour : Component
