@@ -269,9 +269,7 @@ public class CarPacejkaCurve
             float X1 = (lastIndex + 0) * m_resolution;
             float Y0 = m_Values[lastIndex - 1];
             float Y1 = m_Values[lastIndex - 0];
-            // Dividing by resolution assumes X1 - X0 equals one step, which the two positions
-            // guarantee.
-            float x = X0 + (y-Y0) * (X1 - X0) / m_resolution;
+            float x = X0 + (y-Y0) * (X1 - X0) / (Y1 - Y0);
             m_Inverse[ i ] = x;
         }
     }

@@ -36,7 +36,7 @@ public class CarTest : MonoBehaviour
 	// Update is called once per frame
 	virtual public void Update () 
 	{
-		if(Input.GetKeyDown(KeyCode.Alpha8)) // 8
+		if(m_Car && Input.GetKeyDown(KeyCode.Alpha8)) // 8
 		{
 			// reset car
 			m_Car.rigidbody.AddForce(-m_Car.rigidbody.velocity, ForceMode.VelocityChange);
@@ -51,9 +51,9 @@ public class CarTest : MonoBehaviour
 		{
 			// Programs cycle 0..3 and wrap to 0; s_programCount must match the cases in
 			// SetupProgram and FixedUpdate, or extra values record and set up nothing.
-			++m_program; if(m_program >= s_programCount) m_program = 0; SetupProgram(m_program);
+			++m_program; if(m_program >= s_programCount) m_program = 0; if(m_Car) SetupProgram(m_program);
 		}
-		if(Input.GetKeyDown(KeyCode.Alpha9)) // 9
+		if(m_Car && Input.GetKeyDown(KeyCode.Alpha9)) // 9
 		{
 			// impulse
 			m_Car.rigidbody.AddForce(ImpulseVelocity * m_Car.transform.right, ForceMode.VelocityChange);
