@@ -387,7 +387,7 @@ public class CarPacejkaCurve
         float shy = a[11] * load2 + a[12] + (a[13] * load2 * load2 + a[14] * load2) * camber;
 
         // Slip angle in degrees, shifted horizontally
-        float sy = slip * 57.29578f + shx;
+        float sy = slip * Mathf.Rad2Deg + shx;
 
         // Curvature factor
         float svy = (a[6] * load2 + a[7]) * (1f - (a[16] * camber + a[17]) * Mathf.Sign(sy));
@@ -428,13 +428,12 @@ public class CarPacejkaCurve
         // Curvature factor
         float e = b[6] * load2 + b[7] * load + b[8];
 
-        // hint1: <Sh> Curve horisontal shift
+        // <Sh> Curve horisontal shift
         float shift = b[9] * load + b[10];
-        float hint1 = shift;
 
         // <Sv> Curve vertical shift
         float vshift = b[11] * load + b[12];
-        float sx = slip * 100 + hint1;
+        float sx = slip * 100 + shift;
         float fx = d * Mathf.Sin( b0 * Mathf.Atan( mux * (1 - e) * sx + e * Mathf.Atan( mux * sx ) ) ) + vshift;
 
         // Multiplying by 1000 restores newtons, so the result is force per newton of load.
@@ -468,16 +467,15 @@ public class CarPacejkaCurve
         float b3 = a[3] * Mathf.Sin( 2 * Mathf.Atan( load / a[4] ) ) * (1 - a[5] * Mathf.Abs( camber ));
         float mux = b3 / (a0 * d);
 
-        // hint1: <Sh> Curve horizonal shift
+        // <Sh> Curve horizonal shift
         // a8 * camber + (a9 * load + a10)
         float shift = a[8] * camber + a[9] * load + a[10];
-        float hint1 = shift;
 
         // <Sv> Curve vertical shift
         // (a11 * load + a12) * camber * load + a13 * load + a14
         float vshift = (a[11] * load + a[12]) * camber * load + a[13] * load + a[14];
 
-        float sy = slip * 57.29578f + hint1;
+        float sy = slip * Mathf.Rad2Deg + shift;
         float fy = d * Mathf.Sin( a0 * Mathf.Atan( mux * (1 - b1) * sy + b1 * Mathf.Atan( mux * sy ) ) ) + vshift;
 
         // Same normalization as the longitudinal version: force divided by the original load in
