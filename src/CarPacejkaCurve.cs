@@ -322,30 +322,30 @@ public class CarPacejkaCurve
 
         float b0 = Mathf.Max( b[0], NONZERO );
 
-        float Dyny = (b[1] * dfz2 + b[2] * dfz) * DLON;
+        float d = (b[1] * dfz2 + b[2] * dfz) * DLON;
 
-        // This is to not have Dyny become zero (causes division by zero)
-        if (Mathf.Approximately( Dyny, 0 )) Dyny = NONZERO * Mathf.Sign( Dyny );
+        // This is to not have d become zero (causes division by zero)
+        if (Mathf.Approximately( d, 0 )) d = NONZERO * Mathf.Sign( d );
 
         // BCD = (b3 dFz^2 + b4 dFz) * Exp(-b5 dFz)
-        float DyCy = (b[3] * dfz2 + b[4] * dfz) * Mathf.Exp( -b[5] * dfz ) * BCDLON;
-        // Stiffness divided by shape times peak gives the B factor; b0 and Dyny are both kept
+        float bcd = (b[3] * dfz2 + b[4] * dfz) * Mathf.Exp( -b[5] * dfz ) * BCDLON;
+        // Stiffness divided by shape times peak gives the B factor; b0 and d are both kept
         // nonzero for this division.
-        float mux = DyCy / (b0 * Dyny);
+        float mux = bcd / (b0 * d);
 
-        // hint1: horizontal shift, hint2: vertical shift
-        float hint1 = b[9] * dfz + b[10];
-        float hint2 = b[11] * dfz + b[12];
+        // sh: horizontal shift, sv: vertical shift
+        float sh = b[9] * dfz + b[10];
+        float sv = b[11] * dfz + b[12];
 
-        // Shift x (slip percentage) by hint1
-        float sx = slip * 100 + hint1;
+        // Shift x (slip percentage) by sh
+        float sx = slip * 100 + sh;
 
         // Curvature factor
-        float zzvv = (b[6] * dfz2 + b[7] * dfz + b[8]) * (1 - b[13] * Mathf.Sign( sx ));
+        float e = (b[6] * dfz2 + b[7] * dfz + b[8]) * (1 - b[13] * Mathf.Sign( sx ));
         // and finally remap
-        float zz = mux * sx;
-        float zzar = zz - zzvv * (zz - Mathf.Atan( zz ));
-        float Fx = Dyny * Mathf.Sin( b0 * Mathf.Atan( zzar ) ) + hint2;
+        float bx = mux * sx;
+        float bxCurved = bx - e * (bx - Mathf.Atan( bx ));
+        float Fx = d * Mathf.Sin( b0 * Mathf.Atan( bxCurved ) ) + sv;
 
         return Fx / load;
     }
@@ -367,33 +367,33 @@ public class CarPacejkaCurve
         if (!(load > 1)) load = 1;
 
         // Newtons to kilonewtons, the load unit the lateral coefficients expect.
-        float load2 = load * 0.001f;
+        float dfz = load * 0.001f;
 
         // A -> [0]
         float a0 = Mathf.Max( a[0], NONZERO );
 
         // D = (a1 dFz + a2) * (1 - a15 camber^2) * dFz
-        float d = (a[1] * load2 + a[2]) * (1 - a[15] * camber * camber) * load2 * DLAT;
+        float d = (a[1] * dfz + a[2]) * (1 - a[15] * camber * camber) * dfz * DLAT;
 
         // This is to not have D become zero (causes division by zero)
         if (Mathf.Approximately( d, 0 )) d = NONZERO * Mathf.Sign( d );
 
         // BCD -> [3], [4], [5]
-        float bcd = a[3] * Mathf.Sin( Mathf.Atan( load2 / a[4] ) * 2 ) * (1 - a[5] * Mathf.Abs( camber )) * BCDLAT;
+        float bcd = a[3] * Mathf.Sin( Mathf.Atan( dfz / a[4] ) * 2 ) * (1 - a[5] * Mathf.Abs( camber )) * BCDLAT;
 
         float muy = bcd / (a0 * d);
 
-        float shx = a[8] * load2 + a[9] + a[10] * camber;
-        float shy = a[11] * load2 + a[12] + (a[13] * load2 * load2 + a[14] * load2) * camber;
+        float sh = a[8] * dfz + a[9] + a[10] * camber;
+        float sv = a[11] * dfz + a[12] + (a[13] * dfz * dfz + a[14] * dfz) * camber;
 
         // Slip angle in degrees, shifted horizontally
-        float sy = slip * Mathf.Rad2Deg + shx;
+        float sy = slip * Mathf.Rad2Deg + sh;
 
         // Curvature factor
-        float svy = (a[6] * load2 + a[7]) * (1f - (a[16] * camber + a[17]) * Mathf.Sign(sy));
-        float yzz = muy * sy;
-        float yzzar = yzz - svy * (yzz - Mathf.Atan( yzz ));
-        float Fy = d * Mathf.Sin( a0 * Mathf.Atan( yzzar ) ) + shy;
+        float e = (a[6] * dfz + a[7]) * (1f - (a[16] * camber + a[17]) * Mathf.Sign(sy));
+        float by = muy * sy;
+        float byCurved = by - e * (by - Mathf.Atan( by ));
+        float Fy = d * Mathf.Sin( a0 * Mathf.Atan( byCurved ) ) + sv;
 
         // Calculate to 0..1 force curve
         return Fy / load;
@@ -422,8 +422,8 @@ public class CarPacejkaCurve
         float b0 = Mathf.Max( b[0], NONZERO );
         float b1 = b[1] * load + b[2];
         float d = b1 * load;
-        float b3 = (b[3] * load2 + b[4] * load) * Mathf.Exp( -b[5] * load );
-        float mux = b3 / (b0 * d);
+        float bcd = (b[3] * load2 + b[4] * load) * Mathf.Exp( -b[5] * load );
+        float mux = bcd / (b0 * d);
 
         // Curvature factor
         float e = b[6] * load2 + b[7] * load + b[8];
@@ -463,9 +463,9 @@ public class CarPacejkaCurve
         float d = a1 * load;
 
         // Curvature factor
-        float b1 = a[6] * load + a[7];
-        float b3 = a[3] * Mathf.Sin( 2 * Mathf.Atan( load / a[4] ) ) * (1 - a[5] * Mathf.Abs( camber ));
-        float mux = b3 / (a0 * d);
+        float e = a[6] * load + a[7];
+        float bcd = a[3] * Mathf.Sin( 2 * Mathf.Atan( load / a[4] ) ) * (1 - a[5] * Mathf.Abs( camber ));
+        float mux = bcd / (a0 * d);
 
         // <Sh> Curve horizonal shift
         // a8 * camber + (a9 * load + a10)
@@ -476,7 +476,7 @@ public class CarPacejkaCurve
         float vshift = (a[11] * load + a[12]) * camber * load + a[13] * load + a[14];
 
         float sy = slip * Mathf.Rad2Deg + shift;
-        float fy = d * Mathf.Sin( a0 * Mathf.Atan( mux * (1 - b1) * sy + b1 * Mathf.Atan( mux * sy ) ) ) + vshift;
+        float fy = d * Mathf.Sin( a0 * Mathf.Atan( mux * (1 - e) * sy + e * Mathf.Atan( mux * sy ) ) ) + vshift;
 
         // Same normalization as the longitudinal version: force divided by the original load in
         // newtons.
