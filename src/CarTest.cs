@@ -17,11 +17,11 @@ public class CarTest : MonoBehaviour
     private CarWheel m_Wheel;
 	private int m_program = 1;
 	[System.NonSerialized]
-	private static System.Int32 s_programCount = 4;
+	private static int s_programCount = 4;
 	private bool m_bRecording = false;
 	private float m_timeStart;
 	private GUIDataTool m_DataTool = null;
-	private Int32 m_redrawCount = 0;
+	private int m_redrawCount = 0;
 	private bool m_bShowFullScreenGraph = false;
 
 	public Vector2 scrollPosition;
